@@ -1,0 +1,6 @@
+namespace Cydalor.Core.Event
+{
+    public class Event
+    {
+    }
+}
