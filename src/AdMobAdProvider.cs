@@ -112,7 +112,7 @@ public class AdMobAdProvider : Cydalor.Core.Ads.AdProvider
 		string id = AppConfig.Get(appPath, string.Empty);
 		if(string.IsNullOrEmpty(id))
 		{
-			adUnavailableDelegate(adType);
+			adPreloadFailedDelegate(preloadRequestToken);
 			return;
 		}
 		
@@ -142,7 +142,7 @@ public class AdMobAdProvider : Cydalor.Core.Ads.AdProvider
 		string id = AppConfig.Get(appPath, string.Empty);
 		if(string.IsNullOrEmpty(id))
 		{
-			adUnavailableDelegate(preloadRequestToken);
+			adPreloadFailedDelegate(preloadRequestToken);
 			return;
 		}
 		

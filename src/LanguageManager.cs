@@ -1,4 +1,3 @@
-using Cydalor.Logging;
 using UnityEngine;
 
 public class LanguageManager : MonoBehaviour

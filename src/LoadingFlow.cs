@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Cydalor.Core;
-using Cydalor.Core.ThemeSystem;
 using Cydalor.Core.UI;
 using Cydalor.Core.Ads;
 

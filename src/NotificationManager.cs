@@ -24,6 +24,7 @@ public class NotificationManager : MonoBehaviour
 		// The last instance to wake becomes Main and survives scene loads.
 		Main = this;
 		DontDestroyOnLoad( gameObject );
+		mPlugin = new NotificationPluginEditor();
 	}
 	
 	private void OnEnable()

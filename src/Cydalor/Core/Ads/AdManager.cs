@@ -237,7 +237,7 @@ namespace Cydalor.Core.Ads
         /// <summary>
         /// Preload a specific ad with the specified delegates.
         /// </summary>
-        public void PreloadAd(AdTypes adType, AdPreloadCompletedDelegate preloadComplete, AdPreloadFailedDelegate preloadFailed, Dictionary<string, object> requestParams)
+        public void PreloadAd(AdTypes adType, AdPreloadCompletedDelegate preloadComplete, AdPreloadFailedDelegate preloadFailed, Dictionary<string, object> requestParams = null)
         {
             PreloadAd(adType.ToString(), preloadComplete, preloadFailed, requestParams);
         }
@@ -353,7 +353,7 @@ namespace Cydalor.Core.Ads
         /// Begin the process of displaying an ad with the specified ad type identifier.
         /// Upon one of the delegates being fired, the process is complete.
         /// </summary>
-        public void ShowAd(AdTypes adType, AdDisplayedDelegate adDisplayed, AdClosedDelegate adClosed, AdUnavailableDelegate adUnavailable, AdRewardReceived adRewardReceived, Dictionary<string, object> requestParams)
+        public void ShowAd(AdTypes adType, AdDisplayedDelegate adDisplayed, AdClosedDelegate adClosed, AdUnavailableDelegate adUnavailable, AdRewardReceived adRewardReceived, Dictionary<string, object> requestParams = null)
         {
             ShowAd(adType.ToString(), adDisplayed, adClosed, adUnavailable, adRewardReceived, requestParams);
         }

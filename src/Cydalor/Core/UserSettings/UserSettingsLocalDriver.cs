@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using UnityEngine;
-using UnityEngine.UI;
 using Cydalor.Core.Async;
 
 namespace Cydalor.Core.UserSettings

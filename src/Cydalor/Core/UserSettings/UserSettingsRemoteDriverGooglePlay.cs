@@ -6,7 +6,6 @@ using GooglePlayGames;
 using GooglePlayGames.BasicApi;
 using GooglePlayGames.BasicApi.SavedGame;
 using UnityEngine;
-using UnityEngine.UI;
 using Cydalor.Core.Async;
 
 namespace Cydalor.Core.UserSettings

@@ -1,0 +1,5 @@
+public enum BlockSpawnLocation
+{
+    Beginning,
+    End
+}

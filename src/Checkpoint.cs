@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Checkpoint : MonoBehaviour
+{
+    public bool passed;
+}

@@ -1,0 +1,10 @@
+namespace Cydalor.Core
+{
+    public class CoreObject
+    {
+        public Context GetContext()
+        {
+            return Context.Instance;
+        }
+    }
+}

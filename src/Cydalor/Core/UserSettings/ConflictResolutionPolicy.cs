@@ -1,0 +1,7 @@
+namespace Cydalor.Core.UserSettings
+{
+    public enum ConflictResolutionPolicy
+    {
+        TakeNewest
+    }
+}

@@ -1,0 +1,6 @@
+namespace Cydalor.Core.UserSettings
+{
+    public interface IUserSettingsManager
+    {
+    }
+}

@@ -1,0 +1,6 @@
+using Cydalor.Core.Event;
+
+public class LeveledUpEvent : EventHelper<LeveledUpEvent>
+{
+    public int NewLevel;
+}

@@ -1,0 +1,6 @@
+using Cydalor.Core.Event;
+
+public class PlayerLevelUpEvt : EventHelper<PlayerLevelUpEvt>
+{
+    public int newLevel;
+}

@@ -1,0 +1,6 @@
+public enum ScoreType
+{
+    Current,
+    BestEver,
+    BestToday
+}

@@ -1,0 +1,5 @@
+public enum TopScoreType
+{
+    BestEver,
+    BestToday
+}

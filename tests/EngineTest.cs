@@ -1,0 +1,59 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test starts from a fresh engine with its PlayerPrefs in a temporary folder, the shipped config loaded
+/// and the player settings loaded, as the boot flow leaves them.
+/// </summary>
+public abstract class EngineTest : IDisposable
+{
+    protected readonly List<string> Logs = new List<string>();
+
+    protected EngineTest()
+    {
+        Engine.Reset();
+        Engine.PersistentDataPath = Directory.CreateTempSubdirectory("prefs").FullName;
+        Engine.MessageLogged += Logs.Add;
+        AppConfig.Initialize("Config/Config");
+        PlayerConfig.Load();
+    }
+
+    public void Dispose()
+    {
+        Engine.MessageLogged -= Logs.Add;
+        Engine.Reset();
+    }
+
+    protected static void Frames(int count)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            Engine.RunFrame();
+        }
+    }
+
+    protected static void Seconds(float seconds)
+    {
+        Frames((int)Math.Ceiling(seconds / Engine.FrameStep) + 1);
+    }
+
+    protected static T Add<T>(string name) where T : Component
+    {
+        return new GameObject(name).AddComponent<T>();
+    }
+
+    protected static void MainCamera()
+    {
+        Add<Camera>("Main Camera");
+    }
+
+    protected bool Logged(string text)
+    {
+        return Logs.Exists(line => line.Contains(text));
+    }
+}
