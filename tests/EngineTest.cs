@@ -56,4 +56,23 @@ public abstract class EngineTest : IDisposable
     {
         return Logs.Exists(line => line.Contains(text));
     }
+
+    /// <summary>
+    /// Loads a config written for the test in place of the shipped one.
+    /// </summary>
+    protected static void UseConfig(string json)
+    {
+        string path = Path.Combine(AppContext.BaseDirectory, "Resources", "Config", "TestConfig.json");
+        File.WriteAllText(path, json);
+        AppConfig.Initialize("Config/TestConfig");
+        File.Delete(path);
+    }
+
+    /// <summary>
+    /// Sets a serialized field, as a scene would.
+    /// </summary>
+    protected static void Set(object target, string field, object value)
+    {
+        target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
+    }
 }

@@ -64,7 +64,7 @@ namespace UnityEngine
 
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
-	public class GUIStyleState { public Color textColor = Color.black; }
+	public class GUIStyleState { public Color textColor = new Color(0, 0, 0, 1); }
 
 	public class GUIStyle
 	{

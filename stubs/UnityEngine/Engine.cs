@@ -85,7 +85,6 @@ namespace UnityEngine
 			{
 				var scene = pendingScene; pendingScene = null;
 				foreach (var go in objects.ToArray()) if (!go.destroyed && go.transform.parent == null && !go.keep) DestroyNow(go);
-				SceneManagement.SceneManager.activeName = scene;
 				SceneLoaded?.Invoke(scene);
 			}
 			objects.RemoveAll(o => o.destroyed);
@@ -96,10 +95,10 @@ namespace UnityEngine
 		{
 			for (int pass = 0; pass < 5 && objects.Any(o => !o.destroyed); pass++)
 				foreach (var go in objects.ToArray()) if (!go.destroyed && go.transform.parent == null) DestroyNow(go);
+			foreach (var go in objects) { go.destroyed = true; foreach (var c in go.components) c.destroyed = true; }
 			objects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); pendingDestroys.Clear();
 			keysNext.Clear(); keysDown.Clear(); Drawn.Clear();
 			time = 0; frame = 0; pendingScene = null; QuitRequested = false; ActivityIndicatorShown = false;
-			SceneManagement.SceneManager.activeName = "";
 			PlayerPrefs.Drop();
 			Debug.developerConsoleVisible = false;
 			OnReset?.Invoke();

@@ -38,8 +38,6 @@ namespace UnityEngine
 		}
 	}
 
-	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
-
 	public sealed class GameObject : Object
 	{
 		internal readonly List<Component> components = new List<Component>();
@@ -60,7 +58,6 @@ namespace UnityEngine
 		public Transform transform => _transform;
 		public GameObject gameObject => this;
 		public int layer { get; set; }
-		public bool activeSelf => activeSelfFlag;
 		public bool activeInHierarchy => !destroyed && activeSelfFlag && (_transform.parent == null || _transform.parent.go.activeInHierarchy);
 
 		public void SetActive(bool value)
@@ -70,10 +67,9 @@ namespace UnityEngine
 			Engine.Refresh(this);
 		}
 
-		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
-		public Component AddComponent(Type type)
+		public T AddComponent<T>() where T : Component
 		{
-			var c = (Component)Activator.CreateInstance(type, true);
+			var c = (T)Activator.CreateInstance(typeof(T), true);
 			Attach(c);
 			if (c is MonoBehaviour mb) Engine.behaviours.Add(mb);
 			Engine.RefreshComponent(c);
@@ -100,22 +96,18 @@ namespace UnityEngine
 			return result;
 		}
 
-		public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		public void SendMessage(string methodName)
 		{
 			bool received = false;
 			foreach (var c in components.ToArray())
-				if (c is MonoBehaviour mb && !mb.destroyed) received |= Engine.Send(mb, methodName, value);
-			if (!received && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
+				if (c is MonoBehaviour mb && !mb.destroyed) received |= Engine.Send(mb, methodName, null);
+			if (!received) Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
-		public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		public void BroadcastMessage(string methodName, object value) => BroadcastMessage(methodName, value, SendMessageOptions.RequireReceiver);
-		public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
+		public void BroadcastMessage(string methodName)
 		{
 			bool received = false;
-			foreach (var mb in GetComponentsInChildren<MonoBehaviour>()) received |= Engine.Send(mb, methodName, value);
-			if (!received && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
+			foreach (var mb in GetComponentsInChildren<MonoBehaviour>()) received |= Engine.Send(mb, methodName, null);
+			if (!received) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
 		}
 	}
 
@@ -131,7 +123,6 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>(false);
 		public T[] GetComponentsInChildren<T>(bool includeInactive) => go.GetComponentsInChildren<T>(includeInactive);
 		public void SendMessage(string methodName) => go.SendMessage(methodName);
-		public void SendMessage(string methodName, object value) => go.SendMessage(methodName, value);
 		public void BroadcastMessage(string methodName) => go.BroadcastMessage(methodName);
 	}
 
@@ -150,17 +141,15 @@ namespace UnityEngine
 		internal bool awoken, live, started;
 
 		public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
-		public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
-		public Coroutine StartCoroutine(string methodName, object value)
+		public Coroutine StartCoroutine(string methodName)
 		{
-			var m = Engine.FindMethod(GetType(), methodName, value == null ? 0 : 1) ?? Engine.FindMethod(GetType(), methodName, 1);
+			var m = Engine.FindMethod(GetType(), methodName, 0);
 			if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-			return StartCoroutine((IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value }));
+			return StartCoroutine((IEnumerator)m.Invoke(this, null));
 		}
 		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
 
 		public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time, -1f);
 		public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.AddInvoke(this, methodName, time, repeatRate);
-
 	}
 }

@@ -8,7 +8,6 @@ namespace UnityEngine
 	{
 		public static float deltaTime => Engine.FrameStep;
 		public static float time => (float)Engine.time;
-		public static int frameCount => Engine.frame;
 	}
 
 	public static class Debug
@@ -95,9 +94,5 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)] public abstract class PropertyAttribute : Attribute { }
 	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = true)]
-	public class HeaderAttribute : PropertyAttribute
-	{
-		public readonly string header;
-		public HeaderAttribute(string header) { this.header = header; }
-	}
+	public class HeaderAttribute : PropertyAttribute { public HeaderAttribute(string header) { } }
 }

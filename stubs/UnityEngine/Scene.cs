@@ -3,7 +3,6 @@ namespace UnityEngine.SceneManagement
 {
 	public static class SceneManager
 	{
-		internal static string activeName = "";
 		public static void LoadScene(string sceneName) => Engine.pendingScene = sceneName;
 	}
 }
