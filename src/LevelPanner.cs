@@ -57,7 +57,7 @@ public class LevelGroup : CoreObject
         
         if ( availableBlockTemplates.Count == 1 )
         {
-            return availableBlockTemplates.Dequeue();
+            return previousTemplate = availableBlockTemplates.Dequeue();
         }
         
         LevelBlock block = availableBlockTemplates.Dequeue();
@@ -77,7 +77,7 @@ public class LevelGroup : CoreObject
         foreach( LevelBlock blockTemplate in blockTemplates ) 
         {
             if ( IsTemplateDisabled( disabledTemplates, blockTemplate )
-                 && blockTemplate != previousTemplate )
+                 || blockTemplate == previousTemplate )
             {
                 continue;
             }

@@ -429,11 +429,11 @@ public class PurchaseTests : EngineTest
 
 public class PurchaseHandlerTests : EngineTest
 {
-    int adsDisabled;
+    readonly List<AdsDisabledEvent> adsDisabled;
 
     public PurchaseHandlerTests()
     {
-        Context.Instance.GetEventDispatcher().Subscribe<AdsDisabledEvent>(e => adsDisabled++);
+        adsDisabled = Listen<AdsDisabledEvent>();
     }
 
     [Fact]
@@ -447,7 +447,7 @@ public class PurchaseHandlerTests : EngineTest
         Assert.True(string.IsNullOrEmpty(menu.titleLabel.text));
 
         new RemoveAdsHandler().FulfillPurchase(new PurchaseItem("RemoveAds"));
-        Assert.Equal(2, adsDisabled);
+        Assert.Equal(2, adsDisabled.Count);
         Assert.False(PlayerConfig.Get("AdsEnabled", true));
         Assert.Equal("Purchase Complete", menu.titleLabel.text);
         Assert.Contains("completed successfully", menu.messageLabel.text);
@@ -464,7 +464,7 @@ public class PurchaseHandlerTests : EngineTest
         Assert.Equal("Jungle", data["ThemeId"]);
 
         handler.FulfillPurchase(new PurchaseItem("ThemeCastle"));
-        Assert.Equal(1, adsDisabled);
+        Assert.Single(adsDisabled);
         handler.FulfillPurchase(new PurchaseItem("ThemeJungle") { purchaseData = data });
         Assert.True(PlayerConfig.Get("ThemeUnlocked.Jungle", false));
     }
@@ -483,7 +483,7 @@ public class PurchaseHandlerTests : EngineTest
         handler.FulfillPurchase(new PurchaseItem("Frank") { purchaseData = data });
         Assert.True(PlayerConfig.Get("PlayerUnlocked.Frank", false));
         Assert.False(PlayerConfig.Get("AdsEnabled", true));
-        Assert.Equal(1, adsDisabled);
+        Assert.Single(adsDisabled);
     }
 }
 

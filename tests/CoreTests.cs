@@ -104,13 +104,11 @@ public class ScoreTests : EngineTest
     [Fact]
     public void ScoreChangesAreKeptAndDispatched()
     {
-        var events = new List<ScoreChangedEvent>();
-        var handle = Context.Instance.GetEventDispatcher().Subscribe<ScoreChangedEvent>(events.Add);
+        var events = Listen<ScoreChangedEvent>();
 
         Score.Current = 3;
         Score.BestEver = 40;
         Score.BestToday = 12;
-        Context.Instance.GetEventDispatcher().Unsubscribe(handle);
 
         Assert.Equal(new[] { ScoreType.Current, ScoreType.BestEver, ScoreType.BestToday }, events.Select(e => e.scoreType));
         Assert.Equal(new[] { 3, 40, 12 }, events.Select(e => e.score));

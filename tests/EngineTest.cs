@@ -13,6 +13,7 @@ using Xunit;
 public abstract class EngineTest : IDisposable
 {
     protected readonly List<string> Logs = new List<string>();
+    readonly List<Action> cleanups = new List<Action>();
 
     protected EngineTest()
     {
@@ -25,6 +26,7 @@ public abstract class EngineTest : IDisposable
 
     public void Dispose()
     {
+        cleanups.ForEach(cleanup => cleanup());
         Engine.MessageLogged -= Logs.Add;
         Engine.Reset();
     }
@@ -50,6 +52,18 @@ public abstract class EngineTest : IDisposable
     protected static void MainCamera()
     {
         Add<Camera>("Main Camera");
+    }
+
+    /// <summary>
+    /// The events of type T dispatched through the context while the test runs.
+    /// </summary>
+    protected List<T> Listen<T>() where T : Cydalor.Core.Event.Event
+    {
+        var got = new List<T>();
+        var dispatcher = Cydalor.Core.Context.Instance.GetEventDispatcher();
+        var handle = dispatcher.Subscribe<T>(got.Add);
+        cleanups.Add(() => dispatcher.Unsubscribe(handle));
+        return got;
     }
 
     protected bool Logged(string text)
