@@ -391,13 +391,12 @@ public class LevelPanningTests : EngineTest
         panner.ResetCurrentBlocks();
         Frames(1);
         Assert.True(first == null);
-        Assert.Equal(new Vector3(-8.89f, y + 2f, 0f).x, panner.GetBlockFirst().transform.position.x, 2);
+        Assert.Equal(y + 2f, panner.GetBlockFirst().transform.position.y, 3);
         Assert.Equal(2, LevelPanner.AllCheckpoints.Count);
 
         Pan(panner, 10f, 6);
         Frames(1);
         Assert.Equal(Spawned(panner).Count, LevelPanner.AllCheckpoints.Count);
-        Assert.Equal(LayerMask.NameToLayer("OilCave"), LayerMask.NameToLayer("OilCave"));
     }
 
     [Fact]

@@ -23,16 +23,17 @@ namespace GoogleMobileAds.Api
         public double Amount { get; set; }
     }
 
-    public class InterstitialAd
+    /// <summary>
+    /// What both ad kinds share: a load succeeds at once; a show of a loaded ad opens it, pays what it pays, and closes it.
+    /// </summary>
+    public abstract class FullScreenAd
     {
         bool loaded;
-
-        public InterstitialAd(string adUnitId) { }
 
         public event EventHandler<EventArgs> OnAdLoaded, OnAdOpening, OnAdClosed;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
 
-        public void LoadAd(AdRequest request)
+        protected void Load()
         {
             loaded = true;
             OnAdLoaded?.Invoke(this, EventArgs.Empty);
@@ -45,39 +46,33 @@ namespace GoogleMobileAds.Api
             if (!loaded) return;
             loaded = false;
             OnAdOpening?.Invoke(this, EventArgs.Empty);
+            Pay();
             OnAdClosed?.Invoke(this, EventArgs.Empty);
         }
+
+        protected virtual void Pay() { }
     }
 
-    public class RewardBasedVideoAd
+    public class InterstitialAd : FullScreenAd
+    {
+        public InterstitialAd(string adUnitId) { }
+
+        public void LoadAd(AdRequest request) { Load(); }
+    }
+
+    public class RewardBasedVideoAd : FullScreenAd
     {
         static RewardBasedVideoAd instance;
-        bool loaded;
 
         static RewardBasedVideoAd() { UnityEngine.Engine.OnReset += () => instance = null; }
 
         public static RewardBasedVideoAd Instance { get { return instance ?? (instance = new RewardBasedVideoAd()); } }
 
-        public event EventHandler<EventArgs> OnAdLoaded, OnAdOpening, OnAdClosed;
-        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
         public event EventHandler<Reward> OnAdRewarded;
 
-        public void LoadAd(AdRequest request, string adUnitId)
-        {
-            loaded = true;
-            OnAdLoaded?.Invoke(this, EventArgs.Empty);
-        }
+        public void LoadAd(AdRequest request, string adUnitId) { Load(); }
 
-        public bool IsLoaded() { return loaded; }
-
-        public void Show()
-        {
-            if (!loaded) return;
-            loaded = false;
-            OnAdOpening?.Invoke(this, EventArgs.Empty);
-            OnAdRewarded?.Invoke(this, new Reward { Type = "Reward", Amount = 1 });
-            OnAdClosed?.Invoke(this, EventArgs.Empty);
-        }
+        protected override void Pay() { OnAdRewarded?.Invoke(this, new Reward { Type = "Reward", Amount = 1 }); }
     }
 }
 
