@@ -250,13 +250,18 @@ public class AdTests : EngineTest
     public void RewardedCloseIsHeldBackUnlessTheRewardArrives()
     {
         InitAds(new AdMobAdProvider());
-        Preload(AdTypes.RewardVideo);
-        Show(AdTypes.RewardVideo);
-        Seconds(1f);
-        Assert.True(rewarded);
-        Assert.Null(closed);
-        Seconds(1.2f);
-        Assert.True(closed);
+        for (int show = 0; show < 2; show++)
+        {
+            rewarded = false;
+            closed = null;
+            Preload(AdTypes.RewardVideo);
+            Show(AdTypes.RewardVideo);
+            Seconds(1f);
+            Assert.True(rewarded);
+            Assert.Null(closed);
+            Seconds(1.2f);
+            Assert.True(closed);
+        }
 
         AdManager.Main.UnregisterAdProvider("AdMob");
         rewarded = false;

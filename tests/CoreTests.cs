@@ -41,6 +41,9 @@ public class PlayerSettingsTests : EngineTest
         PlayerConfig.Set("B", 2);
         PlayerConfig.Unset("A");
         Assert.False(PlayerConfig.IsSet("A"));
+        Engine.Reset();
+        PlayerConfig.Load();
+        Assert.False(PlayerConfig.IsSet("A"));
         Assert.True(PlayerConfig.IsSet("B"));
 
         PlayerConfig.ClearAll();

@@ -532,6 +532,7 @@ namespace Cydalor.Core.Ads
         {
             yield return new WaitForSeconds(2);
             rewardReceived = true;
+            deferredCloseEvent = null;
             OnAdClosed(requestToken, adRewarded, rewardParams);
         }
         
@@ -549,6 +550,7 @@ namespace Cydalor.Core.Ads
                 if(isReward && deferredCloseEvent != null)
                 {
                     StopCoroutine(deferredCloseEvent);
+                    deferredCloseEvent = null;
                     rewardReceived = true;
                     OnAdClosed(requestToken, true, rewardParams);
                 }

@@ -50,6 +50,7 @@ namespace Cydalor.Core.UserSettings
         public void ClearKey(string key)
         {
             _localSettingsCache.Remove(key);
+            SaveSettingsCacheToDisk();
         }
 
         // Clear ALL preference keys
