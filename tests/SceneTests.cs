@@ -193,7 +193,6 @@ public class CheckpointTests : EngineTest
         Player.onPlayerMovedDelegate(player, 1f);
         Assert.False(checkpoint.passed);
 
-        player.gameObject.SetActive(true);
         Player.onSpawnedDelegate(player);
         Assert.True(checkpoint.passed);
     }
