@@ -19,19 +19,17 @@ namespace GooglePlayGames.BasicApi.SavedGame
     public interface ISavedGameMetadata
     {
         string Filename { get; }
-        string Description { get; }
         TimeSpan TotalTimePlayed { get; }
     }
 
     public class SavedGameMetadataUpdate
     {
-        internal string description;
         internal TimeSpan? playedTime;
 
         public class Builder
         {
             readonly SavedGameMetadataUpdate update = new SavedGameMetadataUpdate();
-            public Builder WithUpdatedDescription(string description) { update.description = description; return this; }
+            public Builder WithUpdatedDescription(string description) { return this; }
             public Builder WithUpdatedPlayedTime(TimeSpan newPlayedTime) { update.playedTime = newPlayedTime; return this; }
             public SavedGameMetadataUpdate Build() { return update; }
         }
@@ -79,14 +77,13 @@ namespace GooglePlayGames
     class SavedGameMetadata : ISavedGameMetadata
     {
         public string Filename { get; set; }
-        public string Description { get; set; }
         public TimeSpan TotalTimePlayed { get; set; }
         internal byte[] data = new byte[0];
         internal bool open;
 
         internal SavedGameMetadata Copy(bool isOpen)
         {
-            return new SavedGameMetadata { Filename = Filename, Description = Description, TotalTimePlayed = TotalTimePlayed, open = isOpen };
+            return new SavedGameMetadata { Filename = Filename, TotalTimePlayed = TotalTimePlayed, open = isOpen };
         }
     }
 
@@ -103,7 +100,7 @@ namespace GooglePlayGames
                 return;
             }
             SavedGameMetadata file;
-            if (!files.TryGetValue(filename, out file)) files[filename] = file = new SavedGameMetadata { Filename = filename, Description = "" };
+            if (!files.TryGetValue(filename, out file)) files[filename] = file = new SavedGameMetadata { Filename = filename };
             var opened = file.Copy(true);
             NextFrame.Run(() => callback(SavedGameRequestStatus.Success, opened));
         }
@@ -125,7 +122,6 @@ namespace GooglePlayGames
             }
             ((SavedGameMetadata)metadata).open = false;
             file.data = (byte[])updatedBinaryData.Clone();
-            if (updateForMetadata != null && updateForMetadata.description != null) file.Description = updateForMetadata.description;
             if (updateForMetadata != null && updateForMetadata.playedTime.HasValue) file.TotalTimePlayed = updateForMetadata.playedTime.Value;
             var committed = file.Copy(false);
             NextFrame.Run(() => callback(SavedGameRequestStatus.Success, committed));
