@@ -29,6 +29,7 @@ public abstract class EngineTest : IDisposable
         cleanups.ForEach(cleanup => cleanup());
         Engine.MessageLogged -= Logs.Add;
         Engine.Reset();
+        Directory.Delete(Engine.PersistentDataPath, true);
     }
 
     protected static void Frames(int count)
