@@ -21,11 +21,6 @@ public class Platform
 
     public static void Init()
     {
-        if (main == null)
-        {
-            main = new Platform();
-        }
-
         Logger.Log("[Platform] Initialized for " + Application.platform);
     }
 
