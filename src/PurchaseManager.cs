@@ -145,10 +145,14 @@ public class PurchaseManager : SingletonMonoBehaviour<PurchaseManager> {
       throw new ArgumentException (String.Format ("Could not find handler for purchaseID '{0}'", purchaseID));
     }
 
-    handler.FulfillPurchase (this.GetProduct (purchaseID));
+    // A completion with no purchase pending is a restored purchase: fulfilled, with no callback.
+    PurchaseItem purchase = this.GetProduct (purchaseID);
+    purchase.restored = !this.pendingPurchases.ContainsKey (purchaseID);
 
-    if (!this.pendingPurchases.ContainsKey (purchaseID)) {
-      throw new ArgumentException (String.Format ("Purchase complete called for purchaseID '{0}' but no purchase was pending.", purchaseID));
+    handler.FulfillPurchase (purchase);
+
+    if (purchase.restored) {
+      return;
     }
 
     PendingPurchase pendingPurchase = this.pendingPurchases [purchaseID];

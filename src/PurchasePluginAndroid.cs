@@ -107,7 +107,7 @@ public class PurchasePluginAndroid : PurchasePlugin {
         string purchaseID = this.GetProductIdFromAndroidProductKey (purchase.productId);
 
         if (purchaseID != null) {
-          this.purchaseCompletedDelegate (this.purchasingProductID);
+          this.purchaseCompletedDelegate (purchaseID);
         }
       }
     }
@@ -116,6 +116,16 @@ public class PurchasePluginAndroid : PurchasePlugin {
   }
 
   private string GetProductIdFromAndroidProductKey (string androidProductKey) {
+    Config storeItems = AppConfig.Get <Config> ("Store.StoreItems");
+
+    if (storeItems != null) {
+      foreach (KeyValuePair<string, object> item in storeItems) {
+        if (AppConfig.Get <string> (string.Format ("Store.StoreItems.{0}.Platform.Android.ProductKey", item.Key)) == androidProductKey) {
+          return item.Key;
+        }
+      }
+    }
+
     return null;
   }
 

@@ -381,6 +381,7 @@ public class PurchaseTests : EngineTest
         Frames(1);
 
         Assert.Equal("ThemeSand", completed.purchaseID);
+        Assert.False(completed.restored);
         Assert.True(PlayerConfig.Get("ThemeUnlocked.Sand", false));
         Assert.False(PlayerConfig.Get("AdsEnabled", true));
     }
@@ -429,6 +430,32 @@ public class PurchaseTests : EngineTest
         bool restored = false;
         PurchaseManager.Main.RestorePurchases(() => restored = true, message => { });
         Assert.True(restored);
+    }
+
+    [Fact]
+    public void RestoreFulfilsEachOwnedItemThroughItsHandler()
+    {
+        UseConfig("{\"Store\":{\"StoreItems\":{\"ThemeSnow\":{\"PurchaseHandler\":\"PurchaseThemeHandler\",\"Platform\":{\"Android\":{\"ProductKey\":\"snow\"}}},"
+            + "\"Frank\":{\"PurchaseHandler\":\"PurchasePlayerHandler\",\"Platform\":{\"Android\":{\"ProductKey\":\"frank\"}}},"
+            + "\"RemoveAds\":{\"PurchaseHandler\":\"RemoveAdsHandler\",\"Platform\":{\"Android\":{\"ProductKey\":\"noads\"}}}}}}");
+        Add<UnlockablesService>("Unlockables").players.Add(new UnlockablePlayer { id = "Frank" });
+        var menu = Add<MessageMenu>("MessageMenu");
+        menu.titleLabel = Add<tk2dTextMesh>("Title");
+        var manager = InitPurchasing();
+        manager.RegisterPurchaseHandler(new PurchasePlayerHandler(), "PurchasePlayerHandler");
+        manager.RegisterPurchaseHandler(new RemoveAdsHandler(), "RemoveAdsHandler");
+        var owned = new[] { "snow", "frank", "noads", "unknown" };
+        GoogleIABManager.queryInventorySucceededEvent(owned.Select(key => new GooglePurchase { productId = key }).ToList(), owned.Select(key => new GoogleSkuInfo { productId = key }).ToList());
+
+        int restored = 0;
+        manager.RestorePurchases(() => restored++, message => { });
+
+        Assert.Equal(1, restored);
+        Assert.True(PlayerConfig.Get("ThemeUnlocked.Snow", false));
+        Assert.True(PlayerConfig.Get("PlayerUnlocked.Frank", false));
+        Assert.False(PlayerConfig.Get("AdsEnabled", true));
+        Assert.True(manager.GetProduct("RemoveAds").restored);
+        Assert.True(string.IsNullOrEmpty(menu.titleLabel.text));
     }
 }
 
