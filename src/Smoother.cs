@@ -9,7 +9,7 @@ public class Smoother
 	public int NumTimesteps
 	{
 		get { return _mNumTimesteps; }
-		set { _mNumTimesteps = value; _mValues = new Vector3[_mNumTimesteps]; }
+		set { _mNumTimesteps = value; _mValues = new Vector3[_mNumTimesteps]; currentIndex = 0; ctr = 0; }
 	}
 	
 	private Vector3[] _mValues;

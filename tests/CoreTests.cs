@@ -267,7 +267,22 @@ public class TweenTests : EngineTest
 
         Assert.True(last >= 0f);
         Assert.Equal(new Vector3(2f, 3f, 1f), go.transform.localScale);
-        Assert.Same(TweenHandle.TweenHandleInstant, new Tween { TypeOfTween = TweenType.AudioTo, Duration = 0f, Properties = new Tween.TweenProperty[0] }.Play(go));
+        var audio = go.AddComponent<AudioSource>();
+        Assert.Same(TweenHandle.TweenHandleInstant, new Tween { TypeOfTween = TweenType.AudioTo, Duration = 0f, Properties = new[] { new Tween.TweenProperty { Key = "Volume", Value = "0.5" } } }.Play(go));
+        Assert.Equal(0.5f, audio.volume);
+    }
+
+    [Fact]
+    public void AudioToTweensTheVolume()
+    {
+        var audio = new GameObject("Music").AddComponent<AudioSource>();
+        bool done = false;
+        Tween.AudioTo(audio.gameObject, 0.2f, 0.5f).OnComplete(() => done = true);
+        Seconds(0.25f);
+        Assert.InRange(audio.volume, 0.3f, 0.9f);
+        Seconds(0.3f);
+        Assert.True(done);
+        Assert.Equal(0.2f, audio.volume, 3);
     }
 
     [Fact]
@@ -349,6 +364,19 @@ public class HelperTests : EngineTest
     }
 
     [Fact]
+    public void SmootherStartsEmptyWhenItsLengthChanges()
+    {
+        var smoother = new Smoother(5);
+        for (int i = 0; i < 4; i++) smoother.Add(new Vector3(2f, 0f, 0f));
+        smoother.NumTimesteps = 3;
+        Assert.Equal(new Vector3(6f, 0f, 0f), smoother.Add(new Vector3(6f, 0f, 0f)));
+        smoother.Add(new Vector3(6f, 0f, 0f));
+        smoother.Add(new Vector3(6f, 0f, 0f));
+        smoother.NumTimesteps = 5;
+        Assert.Equal(new Vector3(6f, 0f, 0f), smoother.Add(new Vector3(6f, 0f, 0f)));
+    }
+
+    [Fact]
     public void SmallHelpers()
     {
         Assert.Equal(-2f, new Range(3f, 1f).range);
@@ -357,12 +385,23 @@ public class HelperTests : EngineTest
         Assert.False(Utility.IsEditor());
         Assert.False(Utility.UnityRemoteDetected());
         Assert.Equal(new Vector2(0.5f, 0.25f), Utility.NormalizeScreenCoordinate(new Vector2(Screen.width / 2f, Screen.height / 4f)));
-        Assert.False(new LineSegment().Intersects(new LineSegment()));
 
         var error = new ApplicationException("E42", "Bad {0}", "input");
         Assert.Equal("E42 - Bad input", error.Message);
         Assert.Equal("E42", error.GetErrorCode());
         Assert.Equal("E1 - ", new ApplicationException("E1").Message);
+    }
+
+    [Fact]
+    public void LineSegmentsMeetWhenTheyCrossOrTouch()
+    {
+        Func<float, float, float, float, LineSegment> segment = (x1, y1, x2, y2) => new LineSegment { p1 = new Vector2(x1, y1), p2 = new Vector2(x2, y2) };
+        Assert.True(segment(0f, 0f, 2f, 2f).Intersects(segment(0f, 2f, 2f, 0f)));
+        Assert.True(segment(0f, 0f, 1f, 1f).Intersects(segment(1f, 1f, 2f, 0f)));
+        Assert.True(segment(0f, 0f, 2f, 0f).Intersects(segment(1f, 0f, 3f, 0f)));
+        Assert.False(segment(0f, 0f, 2f, 0f).Intersects(segment(0f, 1f, 2f, 1f)));
+        Assert.False(segment(0f, 0f, 1f, 0f).Intersects(segment(2f, 0f, 3f, 0f)));
+        Assert.False(segment(0f, 0f, 1f, 0f).Intersects(segment(2f, -1f, 2f, 1f)));
     }
 
     [Fact]

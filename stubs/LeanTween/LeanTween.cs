@@ -137,6 +137,11 @@ public static class LeanTween
         return Paint(gameObject, new[] { to }, c => new[] { c.a }, (c, a) => { c.a = a[0]; return c; }, time);
     }
 
+    public static LTDescr value(GameObject gameObject, Action<float> callOnUpdate, float from, float to, float time)
+    {
+        return Make(gameObject, () => new[] { from }, a => callOnUpdate(a[0]), new[] { to }, time);
+    }
+
     // Colour of the object's SpriteRenderer, else of its Renderer's material.
     static LTDescr Paint(GameObject go, float[] to, Func<Color, float[]> pick, Func<Color, float[], Color> put, float time)
     {

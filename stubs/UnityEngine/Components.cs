@@ -1,4 +1,4 @@
-// Stands in for Unity's engine API (UnityEngine): Camera, Renderer, SpriteRenderer, Material, ParticleSystem, Gizmos, GUI.
+// Stands in for Unity's engine API (UnityEngine): Camera, Renderer, SpriteRenderer, Material, ParticleSystem, AudioSource, Gizmos, GUI.
 using System.Linq;
 
 namespace UnityEngine
@@ -54,6 +54,11 @@ namespace UnityEngine
 	{
 		public bool isPlaying { get; private set; }
 		public void Play() => isPlaying = true;
+	}
+
+	public class AudioSource : Behaviour
+	{
+		public float volume = 1f;
 	}
 
 	public static class Gizmos

@@ -391,13 +391,13 @@ namespace Cydalor.Core.Utility {
 
 
         public static TweenHandle AudioTo(GameObject go, float volume, float time = 1f, EaseType easing = EaseType.Linear) {
+            AudioSource source = go.GetComponent<AudioSource>();
             if (time < Mathf.Epsilon) {
-                Logger.Err("NOT IMPLEMENTED");
+                source.volume = volume;
                 return TweenHandle.TweenHandleInstant;
             }
             else {
-                Logger.Err("NOT IMPLEMENTED");
-                return null;
+                return new TweenHandle(LeanTween.value(go, v => source.volume = v, source.volume, volume, time)).Ease(easing);
             }
         }
 
