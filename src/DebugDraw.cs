@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -6,6 +8,8 @@ using UnityEngine;
 public static class DebugDraw
 {
     private const int kCircleSegments = 24;
+
+    private static DebugDrawGUI gui;
 
     /// <summary>
     /// position is in screen pixels from the bottom left, as WorldToScreenPoint gives.
@@ -17,8 +21,16 @@ public static class DebugDraw
         style.alignment = anchor;
         style.normal.textColor = color;
 
-        // GUI counts y from the top of the screen.
-        GUI.Label( new Rect( position.x, Screen.height - position.y, size.x, size.y ), text, style );
+        if ( gui == null )
+        {
+            GameObject go = new GameObject( "DebugDraw" );
+            UnityEngine.Object.DontDestroyOnLoad( go );
+            gui = go.AddComponent<DebugDrawGUI>();
+        }
+
+        // GUI counts y from the top of the screen. GUI calls are only allowed inside OnGUI, so the label waits for the next one.
+        Rect rect = new Rect( position.x, Screen.height - position.y, size.x, size.y );
+        gui.labels.Add( () => GUI.Label( rect, text, style ) );
     }
 
     /// <summary>
@@ -40,5 +52,23 @@ public static class DebugDraw
             Debug.DrawLine( previous, point, color, duration );
             previous = point;
         }
+    }
+}
+
+/// <summary>
+/// Draws the labels that DebugDraw was given since the last OnGUI, once each.
+/// </summary>
+public class DebugDrawGUI : MonoBehaviour
+{
+    public readonly List<Action> labels = new List<Action>();
+
+    private void OnGUI()
+    {
+        foreach ( Action label in labels )
+        {
+            label();
+        }
+
+        labels.Clear();
     }
 }

@@ -76,8 +76,7 @@ public class LevelGroup : CoreObject
         //add all templates to the available list for the current level
         foreach( LevelBlock blockTemplate in blockTemplates ) 
         {
-            if ( IsTemplateDisabled( disabledTemplates, blockTemplate )
-                 || blockTemplate == previousTemplate )
+            if ( IsTemplateDisabled( disabledTemplates, blockTemplate ) )
             {
                 continue;
             }
@@ -104,6 +103,12 @@ public class LevelGroup : CoreObject
         }
 
         LevelBlock prevTemplate = previousTemplate;
+
+        // the previous template can't come first, unless it is the only one there is
+        if ( availableTemplates.Count <= 1 || !availableTemplates.Remove( prevTemplate ) )
+        {
+            prevTemplate = null;
+        }
 
         while( availableTemplates.Count > 0 )
         {

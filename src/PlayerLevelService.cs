@@ -290,7 +290,7 @@ public class PlayerLevelService : Service<PlayerLevelService>
 
         currentHeavenLevel++;
 
-        if (currentHeavenLevel >= heavenLevels.Count - 1)
+        if (currentHeavenLevel >= heavenLevels.Count)
         {
             currentHeavenLevel = 0;
         }

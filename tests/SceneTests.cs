@@ -107,6 +107,8 @@ public class PlayerLevelTests : EngineTest
         Assert.Equal(200f, levels.DistanceToHeavenPortal);
         levels.SetHeavenWon(true);
         levels.SetHeavenWon(true);
+        Assert.Equal(400f, levels.DistanceToHeavenPortal);
+        levels.SetHeavenWon(true);
         Assert.Equal(0, levels.HeavenLevel);
     }
 
@@ -179,8 +181,9 @@ public class CheckpointTests : EngineTest
         Assert.Equal(2f, service.GetLastCheckpointPosition().x);
 
         service.DebugDrawCheckpoints();
-        Assert.Contains("label: Checkpoint", Engine.Drawn);
         Assert.Contains("line", Engine.Drawn);
+        Frames(1);
+        Assert.Contains("label: Checkpoint", Engine.Drawn);
         service.Reset();
     }
 
@@ -319,6 +322,19 @@ public class LevelPanningTests : EngineTest
     }
 
     [Fact]
+    public void TheOnlyUsableTemplateIsUsedAgain()
+    {
+        UseConfig("{\"Gameplay\":{\"DisabledBlockTemplates\":[\"Broken\"]}}");
+        var panner = Panner(true, Group(0, Template("Solo"), Template("Broken"), Template("W", Theme.Snow)));
+        panner.Reset();
+        for (int step = 0; step < 20; step++)
+        {
+            panner.Pan(5f);
+            Assert.All(Spawned(panner), name => Assert.Equal("Solo", name));
+        }
+    }
+
+    [Fact]
     public void GroupsAdvanceByBlocksVisited()
     {
         var panner = Panner(true, Group(0, Template("A")), new LevelGroup { groupKey = "Deep", requireBlocksVisited = 50, blockTemplates = { Template("Z") } });
@@ -407,7 +423,7 @@ public class LevelPanningTests : EngineTest
         Assert.DoesNotContain(Engine.Drawn, line => line.StartsWith("label: A"));
 
         BuildConfig.DebugDrawEnabled = true;
-        Frames(1);
+        Frames(2);
         BuildConfig.DebugDrawEnabled = false;
         Assert.Contains("label: A - [0]", Engine.Drawn);
     }

@@ -80,6 +80,13 @@ namespace UnityEngine
 
 	public static class GUI
 	{
-		public static void Label(Rect position, string text, GUIStyle style) => Engine.Drawn.Add("label: " + text);
+		internal static bool inOnGUI;
+
+		// As in Unity, GUI calls are refused outside OnGUI.
+		public static void Label(Rect position, string text, GUIStyle style)
+		{
+			if (!inOnGUI) throw new System.ArgumentException("You can only call GUI functions from inside OnGUI.");
+			Engine.Drawn.Add("label: " + text);
+		}
 	}
 }

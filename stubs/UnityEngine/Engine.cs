@@ -77,7 +77,9 @@ namespace UnityEngine
 			coroutines.RemoveAll(c => c.done);
 
 			foreach (var mb in behaviours.ToArray()) if (mb.live && mb.started && !mb.destroyed) Call(mb, "LateUpdate");
+			GUI.inOnGUI = true;
 			foreach (var mb in behaviours.ToArray()) if (mb.live && mb.started && !mb.destroyed) Call(mb, "OnGUI");
+			GUI.inOnGUI = false;
 
 			foreach (var d in pendingDestroys.ToArray())
 				if (d.due <= time + 1e-6) { pendingDestroys.Remove(d); DestroyNow(d.obj); }
