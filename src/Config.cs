@@ -9,7 +9,7 @@ using SimpleJSON;
 
 public class Config : IEnumerable<KeyValuePair<string, object>>
 {
-    private static Type[] allowedTypes = { typeof(int), typeof(float), typeof(bool), typeof(string), typeof(Config) };
+    private static Type[] allowedTypes = { typeof(int), typeof(float), typeof(bool), typeof(double), typeof(string), typeof(Config) };
     private Dictionary<string, object> mConfigDictionary = new Dictionary<string, object>();
     private Dictionary<string, object> mConfigCache = new Dictionary<string, object>();
 
@@ -28,6 +28,11 @@ public class Config : IEnumerable<KeyValuePair<string, object>>
         {
             Logger.Log("Found config file at path " + configPath);
             var jsonNode = JSON.Parse(resource.text); 
+            if (!(jsonNode is JSONClass))
+            {
+                Logger.Err("Config file at path " + configPath + " is not a JSON object");
+                return null;
+            }
             var config = new Config(jsonNode as JSONClass);
             return config;
         }
@@ -41,9 +46,10 @@ public class Config : IEnumerable<KeyValuePair<string, object>>
 
     public T Get<T>(string key, T defaultValue)
     {
-        if (mConfigCache.ContainsKey(key))
+        string cacheKey = typeof(T).FullName + ":" + key;
+        if (mConfigCache.ContainsKey(cacheKey))
         {
-            return (T)mConfigCache[key];
+            return (T)mConfigCache[cacheKey];
         }
         else
         {
@@ -56,7 +62,10 @@ public class Config : IEnumerable<KeyValuePair<string, object>>
             }
 
             T value = _Get<T>(key, defaultValue);
-            mConfigCache.Add(key, value);
+            if (!Equals(value, defaultValue))
+            {
+                mConfigCache.Add(cacheKey, value);
+            }
             return value;
         }
     }
@@ -77,7 +86,10 @@ public class Config : IEnumerable<KeyValuePair<string, object>>
             if (mConfigDictionary.ContainsKey(firstComponent))
             {
                 Config subConfig = mConfigDictionary[firstComponent] as Config;
-                return subConfig._Get<T>(remainingPath, defaultValue);
+                if (subConfig != null)
+                {
+                    return subConfig._Get<T>(remainingPath, defaultValue);
+                }
             }
         }
         else
@@ -110,7 +122,7 @@ public class Config : IEnumerable<KeyValuePair<string, object>>
                             var item = items[i];
                             if (item is JSONData)
                             {
-                                array.SetValue(ConvertJsonData(t, item as JSONData, defaultValue), i);
+                                array.SetValue(ConvertJsonData(t, item as JSONData, null), i);
                             }
                             else
                             {
@@ -233,6 +245,8 @@ public class Config : IEnumerable<KeyValuePair<string, object>>
                 mConfigDictionary.Add(child.Key, child.Value);
             }
         }
+
+        mConfigCache.Clear();
     }
 
     public IEnumerator<KeyValuePair<string, object>> GetEnumerator()

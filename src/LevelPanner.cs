@@ -227,8 +227,19 @@ public class LevelPanner : CoreBehaviour
         base.OnDestroy();
 
         AllPanners.Remove( this );
-        AllCheckpoints.Clear();
-        MainPanner = null;
+
+        foreach ( LevelBlock block in spawnedBlocks )
+        {
+            foreach ( Checkpoint cp in block.checkpoints )
+            {
+                AllCheckpoints.Remove( cp );
+            }
+        }
+
+        if ( MainPanner == this )
+        {
+            MainPanner = null;
+        }
     }
 
     protected override void Start()

@@ -83,7 +83,7 @@ public class LoadingFlow : AppFlow
 		SingletonMonoBehaviour<PurchaseManager>.Create();
 
         SingletonMonoBehaviour<PurchaseManager>.Main.purchaseManagerInitialized += PurchaseManagerInitialized;
-		SingletonMonoBehaviour<PurchaseManager>.Main.purchaseManagerFailedToInitialize += PurchaseManagerInitialized;
+		SingletonMonoBehaviour<PurchaseManager>.Main.purchaseManagerFailedToInitialize += PurchaseManagerInitializeFailed;
         SingletonMonoBehaviour<PurchaseManager>.Main.Init();
 
 		// Create and initialize ONLY the MOBILE ADS ADAPTER. We can have different adapters for different platforms later.
@@ -129,7 +129,7 @@ public class LoadingFlow : AppFlow
     {
 		// unsubscribe from purchase manager
         SingletonMonoBehaviour<PurchaseManager>.Main.purchaseManagerInitialized -= PurchaseManagerInitialized;
-		SingletonMonoBehaviour<PurchaseManager>.Main.purchaseManagerFailedToInitialize -= PurchaseManagerInitialized;
+		SingletonMonoBehaviour<PurchaseManager>.Main.purchaseManagerFailedToInitialize -= PurchaseManagerInitializeFailed;
 		
 		// register purchase handlers
 		RegisterPurchaseHandlers();
@@ -143,7 +143,7 @@ public class LoadingFlow : AppFlow
     {
         // unsubscribe from purchase manager
         SingletonMonoBehaviour<PurchaseManager>.Main.purchaseManagerInitialized -= PurchaseManagerInitialized;
-        SingletonMonoBehaviour<PurchaseManager>.Main.purchaseManagerFailedToInitialize -= PurchaseManagerInitialized;
+        SingletonMonoBehaviour<PurchaseManager>.Main.purchaseManagerFailedToInitialize -= PurchaseManagerInitializeFailed;
 
         purchasingInitialized = true;
 

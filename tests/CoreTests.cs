@@ -165,10 +165,11 @@ public class ConfigTests : EngineTest
     [Fact]
     public void ValuesAreReadByDottedPath()
     {
-        var config = Parse("{\"A\":{\"Int\":3,\"Float\":1.5,\"Bool\":true,\"Text\":\"hi\",\"List\":[1,2,3],\"Items\":[{\"N\":1},{\"N\":2}]}}");
+        var config = Parse("{\"A\":{\"Int\":3,\"Float\":1.5,\"Double\":2.5,\"Bool\":true,\"Text\":\"hi\",\"List\":[1,2,3],\"Items\":[{\"N\":1},{\"N\":2}]}}");
 
         Assert.Equal(3, config.Get("A.Int", 0));
         Assert.Equal(1.5f, config.Get("A.Float", 0f));
+        Assert.Equal(2.5, config.Get("A.Double", 0.0));
         Assert.True(config.Get("A.Bool", false));
         Assert.Equal("hi", config.Get<string>("A.Text", null));
         Assert.Equal(new[] { 1, 2, 3 }, config.Get<int[]>("A.List", null));
@@ -183,19 +184,18 @@ public class ConfigTests : EngineTest
     public void UnsupportedTypesAreRefused()
     {
         var config = Parse("{\"D\":2.5}");
-        Assert.Throws<InvalidCastException>(() => config.Get("D", 0.0));
         Assert.Throws<InvalidCastException>(() => config.Get("D", Vector3.zero));
     }
 
     [Fact]
-    public void UpdatesReplaceTopLevelKeysButNotCachedReads()
+    public void UpdatesReplaceTopLevelKeys()
     {
         var config = Parse("{\"A\":1,\"B\":2}");
         Assert.Equal(1, config.Get("A", 0));
 
         config.ApplyUpdatedConfig(Parse("{\"A\":10,\"B\":20,\"C\":30}"));
 
-        Assert.Equal(1, config.Get("A", 0));
+        Assert.Equal(10, config.Get("A", 0));
         Assert.Equal(20, config.Get("B", 0));
         Assert.Equal(30, config.Get("C", 0));
         Assert.Equal(new[] { "A", "B", "C" }, config.Select(kvp => kvp.Key));

@@ -207,6 +207,7 @@ public class LevelPanningTests : EngineTest
 
     public LevelPanningTests()
     {
+        LevelPanner.AllCheckpoints.Clear();
         MainCamera();
         gameplay = Add<GameplayService>("Gameplay");
     }
