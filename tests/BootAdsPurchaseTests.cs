@@ -292,6 +292,11 @@ public class AdTests : EngineTest
         Assert.True(unavailable);
         Preload(AdTypes.Boot);
         Assert.True(preloadFailed);
+
+        preloadFailed = false;
+        AdManager.Main.RegisterAdProvider(new AdMobAdProvider(), "AdMob");
+        Preload(AdTypes.Boot);
+        Assert.True(preloadFailed);
     }
 
     [Fact]

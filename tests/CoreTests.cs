@@ -37,6 +37,7 @@ public class PlayerSettingsTests : EngineTest
     [Fact]
     public void UnsetAndClearAllForgetValues()
     {
+        PlayerPrefs.SetInt("RequestedUserSignIn", 1);
         PlayerConfig.Set("A", 1);
         PlayerConfig.Set("B", 2);
         PlayerConfig.Unset("A");
@@ -50,6 +51,7 @@ public class PlayerSettingsTests : EngineTest
         Engine.Reset();
         PlayerConfig.Load();
         Assert.False(PlayerConfig.IsSet("B"));
+        Assert.Equal(1, PlayerPrefs.GetInt("RequestedUserSignIn", 0));
     }
 
     [Fact]
@@ -80,10 +82,15 @@ public class CloudSettingsTests : EngineTest
         Dictionary<string, string> first = null;
         driver.Load().Then(settings => first = settings);
         Frames(3);
+        Assert.Null(first);
+
+        PlayGamesPlatform.Instance.Authenticate(success => { }, true);
+        driver.Load().Then(settings => first = settings);
+        Frames(3);
         Assert.Empty(first);
 
         bool stored = false;
-        driver.Store(new Dictionary<string, string> { { "Level", "4" } }).Then(() => stored = true);
+        driver.Store(new Dictionary<string, string> { { "Level", "4" }, { "Name", "Zoë" } }).Then(() => stored = true);
         Frames(3);
         Assert.True(stored);
 
@@ -91,6 +98,7 @@ public class CloudSettingsTests : EngineTest
         new UserSettingsRemoteDriverGooglePlay().Load().Then(settings => loaded = settings);
         Frames(3);
         Assert.Equal("4", loaded["Level"]);
+        Assert.Equal("Zoë", loaded["Name"]);
     }
 
     [Fact]
@@ -140,6 +148,12 @@ public class EventTests : EngineTest
         dispatcher.DispatchEvent(new Ping { value = 2 });
 
         Assert.Equal(new[] { 1 }, got);
+
+        EventHandle<Ping> once = null;
+        once = dispatcher.Subscribe<Ping>(p => { got.Add(p.value); dispatcher.Unsubscribe(once); });
+        dispatcher.DispatchEvent(new Ping { value = 3 });
+        dispatcher.DispatchEvent(new Ping { value = 4 });
+        Assert.Equal(new[] { 1, 3 }, got);
     }
 
     [Fact]
@@ -286,7 +300,7 @@ public class TweenTests : EngineTest
     }
 
     [Fact]
-    public void CancelStopsTheTweenAndWaitEndsOnCompletion()
+    public void CancelStopsTheTweenAndWaitEnds()
     {
         var go = new GameObject("Stopped");
         var handle = Tween.MoveTo(go, new Vector3(10f, 0f, 0f), 1f);
@@ -303,6 +317,13 @@ public class TweenTests : EngineTest
         Seconds(0.2f);
         Assert.False(waited);
         Seconds(0.3f);
+        Assert.True(waited);
+
+        waited = false;
+        var cancelled = Tween.MoveTo(go, Vector3.one, 1f);
+        behaviour.StartCoroutine(WaitThen(cancelled, () => waited = true));
+        cancelled.Cancel();
+        Frames(2);
         Assert.True(waited);
     }
 

@@ -1,4 +1,5 @@
-// Stand-in for Google Play Games: sign-in always succeeds, achievements and saved games are kept in memory; callbacks come on the next frame.
+// Stand-in for Google Play Games: sign-in always succeeds, achievements and saved games are kept in memory, saved games open only
+// once signed in; callbacks come on the next frame.
 using System;
 using System.Collections.Generic;
 using GooglePlayGames.BasicApi;
@@ -58,10 +59,15 @@ namespace GooglePlayGames
         // Progress 0..100 per achievement id; it never goes down.
         public Dictionary<string, double> Achievements { get; } = new Dictionary<string, double>();
 
-        public ISavedGameClient SavedGame { get; } = new SavedGameClient();
+        public ISavedGameClient SavedGame { get; }
+
+        internal bool authenticated;
+
+        PlayGamesPlatform() { SavedGame = new SavedGameClient(this); }
 
         public void Authenticate(Action<bool> callback, bool silent)
         {
+            authenticated = true;
             NextFrame.Run(() => callback?.Invoke(true));
         }
 
@@ -91,9 +97,17 @@ namespace GooglePlayGames
     class SavedGameClient : ISavedGameClient
     {
         readonly Dictionary<string, SavedGameMetadata> files = new Dictionary<string, SavedGameMetadata>();
+        readonly PlayGamesPlatform platform;
+
+        internal SavedGameClient(PlayGamesPlatform platform) { this.platform = platform; }
 
         public void OpenWithAutomaticConflictResolution(string filename, DataSource source, ConflictResolutionStrategy resolutionStrategy, Action<SavedGameRequestStatus, ISavedGameMetadata> callback)
         {
+            if (!platform.authenticated)
+            {
+                NextFrame.Run(() => callback(SavedGameRequestStatus.AuthenticationError, null));
+                return;
+            }
             if (string.IsNullOrEmpty(filename))
             {
                 NextFrame.Run(() => callback(SavedGameRequestStatus.BadInputError, null));

@@ -85,12 +85,14 @@ namespace Cydalor.Core.Ads
             
             providersSucceeded++;
 
-            if(providersSucceeded + providersFailed >= mAdProviders.Count &&
-                initSucceededCallback != null)
+            if(providersSucceeded + providersFailed >= mAdProviders.Count)
             {
                 initialized = true;
                 Logger.Log(string.Format("Finished initializing providers. {0} of {1} succeeded.", providersSucceeded, mAdProviders.Count));
-                initSucceededCallback();
+                if(initSucceededCallback != null)
+                {
+                    initSucceededCallback();
+                }
             }
         }
 
@@ -281,6 +283,10 @@ namespace Cydalor.Core.Ads
             if(provider == null)
             {
                 Logger.Log("Cannot preload ad on provider " + providerKey + " because that provider is not registered.");
+                if(preloadFailed != null)
+                {
+                    preloadFailed();
+                }
                 return;
             }
 

@@ -21,7 +21,7 @@ namespace Cydalor.Core.Event
 
             if (eventHandlers.ContainsKey(type))
             {
-                var evts = eventHandlers[type];
+                var evts = eventHandlers[type].ToArray();
                 foreach (var e in evts)
                 {
                     e.Dispatch(evt);

@@ -53,11 +53,11 @@ namespace Cydalor.Core.UserSettings
             SaveSettingsCacheToDisk();
         }
 
-        // Clear ALL preference keys
+        // Clear ALL of this driver's preference keys
         public void ClearAll()
         {
             _localSettingsCache.Clear();
-            PlayerPrefs.DeleteAll();
+            SaveSettingsCacheToDisk();
         }
 
         // Serialize current settings cache to PlayerPrefs on disk

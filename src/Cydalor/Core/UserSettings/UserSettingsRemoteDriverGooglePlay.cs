@@ -56,7 +56,7 @@ namespace Cydalor.Core.UserSettings
 
                             if (data != null)
                             {
-                                var str = System.Text.Encoding.ASCII.GetString(data);
+                                var str = System.Text.Encoding.UTF8.GetString(data);
                                 if (!string.IsNullOrEmpty(str))
                                 {
                                     _settingsCache = JsonConvert.DeserializeObject<Dictionary<string, string>>(str);
@@ -67,10 +67,12 @@ namespace Cydalor.Core.UserSettings
                             _loadTask = null;
 	                    } else {
                             _loadTask.Fail(new UserSettingsException(string.Format("Error reading save game data {0}", _snapshotKey)));
+                            _loadTask = null;
 	                    }
                     });
 				} else {
                     _loadTask.Fail(new UserSettingsException(string.Format("Error loading save game file {0}", _snapshotKey)));
+                    _loadTask = null;
 				}
 			});
 
@@ -114,7 +116,7 @@ namespace Cydalor.Core.UserSettings
 
 					// Overwrite our snapshot with the updated user settings
 					string serializedSettings = JsonConvert.SerializeObject (_settingsCache, Newtonsoft.Json.Formatting.None);
-					byte[] data = System.Text.Encoding.ASCII.GetBytes(serializedSettings);
+					byte[] data = System.Text.Encoding.UTF8.GetBytes(serializedSettings);
 
 					var updateMetaData = new SavedGameMetadataUpdate
 						.Builder ()

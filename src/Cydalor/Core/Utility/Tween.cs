@@ -34,11 +34,12 @@ namespace Cydalor.Core.Utility {
         }
 
         /// <summary>
-        /// isRunning is not changed here, so Wait ends only once HandleCompletion runs.
+        /// Clears isRunning, so Wait ends; the OnComplete actions do not run.
         /// </summary>
         public TweenHandle Cancel() {
             if (_desc != null) {
                 _desc.cancel();
+                this.isRunning = false;
             }
             
             return this;
