@@ -104,8 +104,7 @@ public class AdMobAdProvider : Cydalor.Core.Ads.AdProvider
 	
 	private void PreloadInterstitial(string preloadRequestToken, string adType)
 	{
-		string platform = string.Empty;
-		platform = "Android";
+		string platform = "Android";
 		string adID = adType.Equals(adBoot) ? "HouseAd" : "InterstitialAd";
 		string appPath = string.Format("Ads.Providers.AdMob.{0}.{1}", platform, adID);
 		
@@ -133,8 +132,7 @@ public class AdMobAdProvider : Cydalor.Core.Ads.AdProvider
 	private void PreloadRewardedVideo(string preloadRequestToken, string adType)
 	{
 		currentReward = adType == adReward ? RewardType.RewardVideo : RewardType.ContinueGame;
-		string platform = string.Empty;
-		platform = "Android";
+		string platform = "Android";
 		
 		string adID = currentReward == RewardType.RewardVideo ? "RewardAd" : "ContinueAd";
 		string appPath = string.Format("Ads.Providers.AdMob.{0}.{1}", platform, adID);

@@ -96,8 +96,6 @@ public class CheckpointService : Service<CheckpointService>
 
         foreach ( Checkpoint cp in LevelPanner.AllCheckpoints )
         {
-            Vector3 pos;
-
             if ( insert == false )
             {
                 insert = player != null && cp.passed == false && player.transform.position.x < cp.transform.position.x;
@@ -111,9 +109,7 @@ public class CheckpointService : Service<CheckpointService>
                     continue;
                 }
 
-                pos = cp.transform.position;
-
-                return pos;
+                return cp.transform.position;
             }
         }
 

@@ -704,7 +704,7 @@ public class LevelPanner : CoreBehaviour
 
     public LevelBlock SpawnBlock( LevelBlock template, Vector3 position )
     {
-        GameObject go   = (GameObject)Instantiate( template.gameObject, position, Quaternion.identity );
+        GameObject go   = Instantiate( template.gameObject, position, Quaternion.identity );
 
         if ( go == null )
         {

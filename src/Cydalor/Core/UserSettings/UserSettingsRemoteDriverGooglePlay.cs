@@ -121,7 +121,7 @@ namespace Cydalor.Core.UserSettings
 					var updateMetaData = new SavedGameMetadataUpdate
 						.Builder ()
 						.WithUpdatedDescription("Saved game")
-						.WithUpdatedPlayedTime(new TimeSpan(0, 0, (int)(_playtimeSeconds)))
+						.WithUpdatedPlayedTime(new TimeSpan(0, 0, _playtimeSeconds))
 						.Build ();
 
 					_savedGameClient.CommitUpdate (openedMetadata, updateMetaData, data, 
