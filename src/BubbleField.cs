@@ -42,19 +42,19 @@ public class BubbleField : MonoBehaviour
         // The bound is inclusive: bubbleMaxCount = 2 spawns three bubbles per wave.
         for (int i = 0; i <= bubbleMaxCount; i++)
         {
-            var th = Instantiate(bubblePrefab);
-            th.transform.parent = bubbleSpots[UnityEngine.Random.Range(0, bubbleSpots.Count)];
-            th.transform.localPosition = Vector3.zero;
-            var l = UnityEngine.Random.Range(10f, 12f);
-            // Rises 10-12 units over l seconds, delayed 0.2 s per index, and is destroyed when the
-            // move finishes.
-            th.transform.DOLocalMoveY(UnityEngine.Random.Range(10f, 12f), l).SetRelative().OnComplete(() =>
+            var bubble = Instantiate(bubblePrefab);
+            bubble.transform.parent = bubbleSpots[UnityEngine.Random.Range(0, bubbleSpots.Count)];
+            bubble.transform.localPosition = Vector3.zero;
+            var duration = UnityEngine.Random.Range(10f, 12f);
+            // Rises 10-12 units over duration seconds, delayed 0.2 s per index, and is destroyed
+            // when the move finishes.
+            bubble.transform.DOLocalMoveY(UnityEngine.Random.Range(10f, 12f), duration).SetRelative().OnComplete(() =>
             {
-                BubbleComplete(th);
+                BubbleComplete(bubble);
             }).SetDelay(i * 0.2f);
             // The fade has no delay, so later bubbles in a wave are already partly faded when they
             // start rising.
-            th.GetComponent<SpriteRenderer>().DOFade(0, l);
+            bubble.GetComponent<SpriteRenderer>().DOFade(0, duration);
         }
 
     }

@@ -102,8 +102,8 @@ public class Portal : MonoBehaviour
         }
         
         // want the portal to be in front of the player in the direction of travel
-        var dot = transform.position - player.transform.position;
-        if (dot.x < 0)
+        var toPortal = transform.position - player.transform.position;
+        if (toPortal.x < 0)
         {
             if (PlayerInPortal == false)
             {
@@ -112,7 +112,7 @@ public class Portal : MonoBehaviour
             }
             return;
         }
-        else if (dot.x > Mathf.Abs(entranceOffset))
+        else if (toPortal.x > Mathf.Abs(entranceOffset))
         {
             // but close enough to the portal
             return;

@@ -24,8 +24,8 @@ namespace UnityEngine
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		static readonly List<Coroutine> coroutines = new List<Coroutine>();
-		sealed class Inv { public MonoBehaviour owner; public string method; public double due; public float rate; }
-		static readonly List<Inv> invokes = new List<Inv>();
+		sealed class PendingInvoke { public MonoBehaviour owner; public string method; public double due; public float rate; }
+		static readonly List<PendingInvoke> invokes = new List<PendingInvoke>();
 		static readonly List<(Object obj, double due)> pendingDestroys = new List<(Object, double)>();
 		static readonly HashSet<KeyCode> keysNext = new HashSet<KeyCode>();
 		internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
@@ -237,7 +237,7 @@ namespace UnityEngine
 			foreach (var co in coroutines) if (ReferenceEquals(co.owner, owner) && (routine == null || co.stack.Contains(routine))) co.done = true;
 		}
 
-		internal static void AddInvoke(MonoBehaviour owner, string method, float t, float rate) => invokes.Add(new Inv { owner = owner, method = method, due = time + t, rate = rate });
+		internal static void AddInvoke(MonoBehaviour owner, string method, float t, float rate) => invokes.Add(new PendingInvoke { owner = owner, method = method, due = time + t, rate = rate });
 		internal static void CancelInvoke(MonoBehaviour owner, string method) => invokes.RemoveAll(i => ReferenceEquals(i.owner, owner) && (method == null || i.method == method));
 		internal static bool IsInvoking(MonoBehaviour owner, string method) => invokes.Any(i => ReferenceEquals(i.owner, owner) && i.method == method);
 	}
